@@ -292,8 +292,12 @@ public class CLoading : MonoBehaviour
 
 	private void LoadAndroidFile(){
 		string UrlAdress=ObscuredPrefs.GetString ("AssetBundleStore") + "/Android/Android";
-		WebClient wc = new WebClient();
-		wc.DownloadFile(UrlAdress, Application.persistentDataPath + "/Android");
+		try {
+			using (WebClient wc = new WebClient())
+				wc.DownloadFile(UrlAdress, Application.persistentDataPath + "/Android");
+		} catch (WebException e) {
+			Debug.Log ("Android file not loaded: " + e.Message);
+		}
 	}
 
 	private IEnumerator DelayAction(float _DeltaTime, Action _Callback)

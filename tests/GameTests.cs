@@ -83,6 +83,11 @@ public class GameTests : IDisposable
 		Assert.Equal (5000, Slots[1].OpenSlotCredits);
 		Assert.Equal ("slot_fruits,slot_gems", ObscuredPrefs.GetString ("OpenedSlotList"));
 		Assert.True (File.Exists (SavedFile ("Android")));
+
+		// A failed download of the asset bundle still loads the Lobby.
+		File.WriteAllText (Backend, File.ReadAllText ("stubs/backend.json").Replace ("stubs/store", "stubs/missing"));
+		Start (true, Backend);
+		Assert.Equal ("Lobby", Scene);
 	}
 
 	[Fact]
