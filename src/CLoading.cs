@@ -181,7 +181,6 @@ public class CLoading : MonoBehaviour
 				return;
 			}
 			List<SlotStoreFileRec> Bound = new List<SlotStoreFileRec> ();
-			int qty=0;
 			foreach (var pair in data.BaseData)
 			{
 				if (pair.Value.GetType () == typeof(GSData)) {
@@ -244,7 +243,6 @@ public class CLoading : MonoBehaviour
 							Store.ChanceScatterInBonus = ChanceScatterInBonus;
 							
 							Bound.Add (Store);
-							qty++;
 						}
 					}
 				}
