@@ -180,7 +180,7 @@ public class CLoading : MonoBehaviour
 				_Callback (false);
 				return;
 			}
-			List<SlotStoreFileRec> Bound = new List<SlotStoreFileRec> ();
+			List<SlotStoreFileRec> Slots = new List<SlotStoreFileRec> ();
 			foreach (var pair in data.BaseData)
 			{
 				if (pair.Value.GetType () == typeof(GSData)) {
@@ -242,7 +242,7 @@ public class CLoading : MonoBehaviour
 							Store.SpinRandMax = SpinRandMax;
 							Store.ChanceScatterInBonus = ChanceScatterInBonus;
 							
-							Bound.Add (Store);
+							Slots.Add (Store);
 						}
 					}
 				}
@@ -252,7 +252,7 @@ public class CLoading : MonoBehaviour
 			const string FILE_NAME = "slotdata.dat"; // Формируем имя файла
 			BinaryFormatter f = new BinaryFormatter();
 			FileStream fs = File.Create (Application.persistentDataPath + "/" + FILE_NAME);
-			f.Serialize (fs, Bound); // сериализуем класс
+			f.Serialize (fs, Slots); // сериализуем класс
 			fs.Close ();
 			
 			LogEventRequest EventRequest = new LogEventRequest ();
